@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class GameOverDetector : MonoBehaviour
+{
+    public static bool IsGameOver = false;
+    
+    void Update()
+    {
+        GameObject gameOverPanel = GameObject.Find("GameOver_Panel");
+        
+        if (gameOverPanel != null)
+        {
+            IsGameOver = gameOverPanel.activeSelf;
+            
+            if (IsGameOver)
+            {
+                FirstPersonLook lookScript = FindObjectOfType<FirstPersonLook>();
+                if (lookScript != null && lookScript.enabled)
+                {
+                    lookScript.enabled = false;
+                    Debug.Log("FirstPersonLook принудительно отключен (Game Over)");
+                }
+                
+                Cursor.lockState = CursorLockMode.None;
+                Cursor.visible = true;
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class GameRestarter : MonoBehaviour
+{
+    void Start() 
+    {
+    }
+    
+    void Update() 
+    {
+    }
+}
