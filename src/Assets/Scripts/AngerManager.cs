@@ -322,7 +322,7 @@ public class AngerManager : MonoBehaviour
         // Анимация увеличения гнева
         if (isIncreasing)
         {
-            IncreaseAnger(currentIncreaseRate * Time.deltaTime);
+            IncreaseAnger(currentIncreaseRate * Time.unscaledDeltaTime);
         }
     }
 

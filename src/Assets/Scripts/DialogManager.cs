@@ -201,7 +201,10 @@ public class DialogManager : MonoBehaviour
                 {
                     DialogData.DialogLine line = currentDialog.dialogLines[currentLine - 1];
                     if (subtitleText != null)
+                    {
                         subtitleText.text = line.text;
+                        subtitleText.maxVisibleCharacters = line.text.Length;
+                    }
                 }
                 isTyping = false;
             }

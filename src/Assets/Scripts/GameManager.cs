@@ -131,6 +131,7 @@ public class GameManager : MonoBehaviour
                         shopUI = child.gameObject;
                         Debug.Log($"Найден Shop_Panel: {shopUI.name}");
                     }
+                    FindShopButtons(child);
                     break;
                     
                 case "Inventory_Panel":
@@ -165,11 +166,31 @@ public class GameManager : MonoBehaviour
         
         if (icons.Count > 0)
         {
-            if (inventoryIcons == null || inventoryIcons.Length == 0)
+            if (inventoryIcons == null || inventoryIcons.Length == 0 || inventoryIcons[0] == null)
             {
                 inventoryIcons = icons.ToArray();
             }
         }
+    }
+
+    void FindShopButtons(Transform shopPanel)
+    {
+        List<Button> buttons = new List<Button>();
+
+        foreach (Transform child in shopPanel)
+        {
+            Button button = child.GetComponent<Button>();
+            if (button != null)
+            {
+                int index = buttons.Count;
+                button.onClick.RemoveAllListeners();
+                button.onClick.AddListener(() => BuyItem(index));
+                buttons.Add(button);
+            }
+        }
+
+        shopButtons = buttons.ToArray();
+        UpdateShopButtons();
     }
 
     void FindMissingReferences()
@@ -223,6 +244,9 @@ public class GameManager : MonoBehaviour
             Cursor.visible = true;
             
             DisablePlayerControl();
+
+            if (shopUI != null)
+                shopUI.SetActive(true);
 
             if (statsText != null)
             {
