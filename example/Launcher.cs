@@ -56,16 +56,20 @@ public static class Launcher
                 Engine.MoveMouse(Number(arg), Number(words[2]));
                 break;
             case "click":
-                Button button = GameObject.Find(arg)?.GetComponent<Button>();
-                if (button != null && button.interactable) button.onClick.Invoke();
-                else Debug.LogError($"{arg}: no interactable button on screen");
-                Engine.Frame();
+                Engine.Frame(() =>
+                {
+                    Button button = GameObject.Find(arg)?.GetComponent<Button>();
+                    if (button != null && button.interactable) button.onClick.Invoke();
+                    else Debug.LogError($"{arg}: no interactable button on screen");
+                });
                 break;
             case "enter":
             case "leave":
-                Collider player = GameObject.FindGameObjectWithTag("Player").GetComponent<Collider>();
-                Found(arg)?.SendMessage(words[0] == "enter" ? "OnTriggerEnter" : "OnTriggerExit", player);
-                Engine.Frame();
+                Engine.Frame(() =>
+                {
+                    Collider player = GameObject.FindGameObjectWithTag("Player").GetComponent<Collider>();
+                    Found(arg)?.SendMessage(words[0] == "enter" ? "OnTriggerEnter" : "OnTriggerExit", player);
+                });
                 break;
             case "send":
                 object value = words.Length < 4 ? null : bool.TryParse(words[3], out bool flag) ? flag

@@ -83,7 +83,8 @@ namespace UnityEngine
             Frame();
         }
 
-        public static void Frame()
+        // Input events (clicks, triggers) come after Start and before Update, as the event system and physics do.
+        public static void Frame(Action events = null)
         {
             Time.Advance();
             foreach (MonoBehaviour b in behaviours.ToArray())
@@ -94,6 +95,7 @@ namespace UnityEngine
                     Send(b, "Start");
                 }
             }
+            events?.Invoke();
             foreach (MonoBehaviour b in behaviours.ToArray())
             {
                 if (!b.destroyed && b.isActiveAndEnabled) Send(b, "Update");
