@@ -69,6 +69,7 @@ public class SimpleTrainFollower : MonoBehaviour
         float normalizedPosition = myPosition;
         while (normalizedPosition < 0) normalizedPosition += trackLength;
         while (normalizedPosition >= trackLength) normalizedPosition -= trackLength;
+        myPosition = normalizedPosition;
 
         // 7. Конвертация в нормализованное 0-1
         float t = normalizedPosition / trackLength;
