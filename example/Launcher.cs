@@ -18,7 +18,14 @@ public static class Launcher
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
-            Execute(line);
+            try
+            {
+                Execute(line);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError($"{line.Trim()}: {e.Message}");
+            }
         }
     }
 

@@ -152,9 +152,16 @@ namespace UnityEngine
                 MethodInfo method = behaviour.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (method == null) continue;
                 ParameterInfo[] parameters = method.GetParameters();
-                object[] args = parameters.Length == 0 ? null : new[] { value is IConvertible && !parameters[0].ParameterType.IsInstanceOfType(value) ? Convert.ChangeType(value, parameters[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) : value };
-                Engine.Invoke(behaviour, method, args);
                 received = true;
+                try
+                {
+                    object[] args = parameters.Length == 0 ? null : new[] { value is IConvertible && !parameters[0].ParameterType.IsInstanceOfType(value) ? Convert.ChangeType(value, parameters[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) : value };
+                    Engine.Invoke(behaviour, method, args);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError($"Failed to call function {methodName} of class {behaviour.GetType().Name}: {e.Message}");
+                }
             }
             if (!received) Debug.LogError($"SendMessage {methodName} has no receiver!");
         }

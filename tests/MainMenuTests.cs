@@ -39,11 +39,30 @@ public class MainMenuTests
     [Fact]
     public void QuitEndsTheProgram()
     {
+        string output = Run("click QuitButton\nscreen\n");
+        Assert.Contains("Выход из игры...", output);
+        Assert.DoesNotContain("== MainMenu", output);
+    }
+
+    [Fact]
+    public void MistypedLinesAreAnsweredAndTheNextLineRuns()
+    {
+        string output = Run("click StartButton\nwait 1\npress e\nwait abc\nhold E\nsend Lamp SetLightState maybe\nsend Lamp SetupLight 5\nsend Lamp SetLightState true\nscreen\n");
+        Assert.Contains("Error: press e: ", output);
+        Assert.Contains("Error: wait abc: ", output);
+        Assert.Contains("Error: hold E: ", output);
+        Assert.Contains("Error: Failed to call function SetLightState of class PointLightController", output);
+        Assert.Contains("Error: Failed to call function SetupLight of class PointLightController", output);
+        Assert.Contains("Bulb  material Bulb_Night", output);
+    }
+
+    static string Run(string input)
+    {
         TextWriter console = Console.Out;
-        TextReader input = Console.In;
+        TextReader reader = Console.In;
         StringWriter output = new StringWriter();
         Console.SetOut(output);
-        Console.SetIn(new StringReader("click QuitButton\nscreen\n"));
+        Console.SetIn(new StringReader(input));
         try
         {
             Launcher.Main();
@@ -51,9 +70,8 @@ public class MainMenuTests
         finally
         {
             Console.SetOut(console);
-            Console.SetIn(input);
+            Console.SetIn(reader);
         }
-        Assert.Contains("Выход из игры...", output.ToString());
-        Assert.DoesNotContain("== MainMenu", output.ToString());
+        return output.ToString();
     }
 }
