@@ -71,8 +71,11 @@ public static class Scenes
         Button nextDay = MakeButton("NextDay_Button", endDay);
         nextDay.gameObject.AddComponent<DayTransitionButton>();
         Make("Text", nextDay.gameObject).AddComponent<Text>().text = "Следующий день";
-        Button loadScene = MakeButton("LoadScene_Button", endDay);
-        loadScene.gameObject.AddComponent<SceneLoader>().sceneToLoad = "Day" + (day + 1);
+        if (day < 5)
+        {
+            Button loadScene = MakeButton("LoadScene_Button", endDay);
+            loadScene.gameObject.AddComponent<SceneLoader>().sceneToLoad = "Day" + (day + 1);
+        }
 
         GameObject shop = Make("Shop_Panel", canvas, false);
         for (int i = 1; i <= 3; i++)

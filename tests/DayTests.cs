@@ -109,7 +109,9 @@ public class DayTests
         string last = play.Says("click NextDay_Button", "wait 1");
         Assert.Contains("Все дни пройдены! Это конец игры.", last);
         Assert.DoesNotContain("Загружаем сцену", last);
-        Assert.Contains("== Day5 | timeScale 0", play.Screen());
+        string day5 = play.Screen();
+        Assert.Contains("== Day5 | timeScale 0", day5);
+        Assert.DoesNotContain("LoadScene_Button", day5);
     }
 
     [Fact]
@@ -188,6 +190,14 @@ public class DayTests
         Assert.Contains("Сбрасываем гнев для сцены: Day2", load);
         Assert.Equal(0f, Anger());
         Assert.Contains("Anger_Slider  slider 0/100", play.Screen());
+
+        AngerManager.Instance.resetAngerOnNewDay = false;
+        play.Do("enter Door", "press Return", "wait 0.1");
+        AngerManager.Instance.SetAnger(40f);
+        Play.Get<SceneLoader>("LoadScene_Button").resetAnger = false;
+        Assert.DoesNotContain("Сбрасываем гнев", play.Says("click LoadScene_Button", "wait 1"));
+        Assert.Equal(40f, Anger());
+        Assert.Contains("== Day3 | timeScale 1", play.Screen());
     }
 
     static float Anger()

@@ -125,6 +125,18 @@ public class RabbitTests
     }
 
     [Fact]
+    public void FullAngerEndsTheGameInASceneWithoutAnIcon()
+    {
+        Play play = Play.Day1();
+        Object.Destroy(GameObject.Find("Anger_Icon"));
+        play.Do("wait 0.1");
+        AngerManager.Instance.IncreaseAnger(100f);
+        string over = play.Screen();
+        Assert.Contains("  GameOver_Panel", over);
+        Assert.Contains("== Day1 | timeScale 0 | cursor None", over);
+    }
+
+    [Fact]
     public void RestartLoadsAFreshDay1()
     {
         Play play = Lose().Do("click Restart_Button", "wait 1");
@@ -133,6 +145,7 @@ public class RabbitTests
         Assert.Contains("Anger_Slider  slider 0/100", day);
         Assert.Contains(Calm, day);
         Assert.DoesNotContain("GameOver_Panel", day);
+        Assert.False(GameOverDetector.IsGameOver);
         Assert.Single(Object.FindObjectsOfType<GameManager>());
         Assert.Single(Object.FindObjectsOfType<AngerManager>());
         Assert.Single(Object.FindObjectsOfType<DialogManager>());

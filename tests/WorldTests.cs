@@ -72,6 +72,12 @@ public class WorldTests
     public void TeleportSeatsThePlayerOnTheCarriage()
     {
         Play play = Play.Day1();
+        Transform rabbit = Find("Rabbit1");
+        Vector3 standing = rabbit.position;
+        Find("Teleport").gameObject.SendMessage("OnTriggerEnter", rabbit.GetComponent<Collider>());
+        Assert.Null(rabbit.parent);
+        Assert.Equal(standing, rabbit.position);
+
         Assert.Contains("Телепортирован игрок: Player", play.Says("enter Teleport"));
         Transform player = Find("Player");
         Assert.Same(Find("Carriage1"), player.parent);

@@ -47,7 +47,7 @@ public class TeleportBasic : MonoBehaviour
                 break;
         }
         
-        // Если не нашли, возвращаем исходный объект
-        return childObject;
+        // Если не нашли, это не игрок
+        return null;
     }
 }

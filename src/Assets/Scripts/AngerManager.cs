@@ -77,7 +77,7 @@ public class AngerManager : MonoBehaviour
         Debug.Log($"AngerManager: сцена загружена: {scene.name}");
 
         // Определяем, нужно ли сбрасывать гнев
-        if (ShouldResetAngerForScene(scene.name))
+        if (resetAngerOnNewDay && ShouldResetAngerForScene(scene.name))
         {
             Debug.Log($"Сбрасываем гнев для сцены: {scene.name}");
             ResetAngerForNewDay();
@@ -382,12 +382,12 @@ public class AngerManager : MonoBehaviour
                     Debug.Log("Волк успокоился");
                 }
             }
+        }
 
-            // Проверяем Game Over при достижении 100%
-            if (currentAnger >= 100f)
-            {
-                ShowGameOver();
-            }
+        // Проверяем Game Over при достижении 100%
+        if (currentAnger >= 100f)
+        {
+            ShowGameOver();
         }
 
         Debug.Log($"Гнев увеличен на {amount}: {oldAnger} -> {currentAnger}");

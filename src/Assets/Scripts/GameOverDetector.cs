@@ -25,5 +25,10 @@ public class GameOverDetector : MonoBehaviour
                 Cursor.visible = true;
             }
         }
+        else
+        {
+            // Find не видит скрытую панель
+            IsGameOver = false;
+        }
     }
 }
