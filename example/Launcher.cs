@@ -11,6 +11,8 @@ using UnityEngine.UI;
 
 public static class Launcher
 {
+    public const int LastDay = 5;
+
     public static void Main()
     {
         Console.OutputEncoding = Encoding.UTF8;
@@ -33,7 +35,7 @@ public static class Launcher
     {
         Engine.Reset();
         Engine.AddScene("MainMenu", Scenes.MainMenu);
-        for (int day = 1; day <= 5; day++)
+        for (int day = 1; day <= LastDay; day++)
         {
             int number = day;
             Engine.AddScene("Day" + day, () => Scenes.Day(number));

@@ -71,7 +71,7 @@ public static class Scenes
         Button nextDay = MakeButton("NextDay_Button", endDay);
         nextDay.gameObject.AddComponent<DayTransitionButton>();
         Make("Text", nextDay.gameObject).AddComponent<Text>().text = "Следующий день";
-        if (day < 5)
+        if (day < Launcher.LastDay)
         {
             Button loadScene = MakeButton("LoadScene_Button", endDay);
             loadScene.gameObject.AddComponent<SceneLoader>().sceneToLoad = "Day" + (day + 1);

@@ -7,11 +7,11 @@ public class GameOverDetector : MonoBehaviour
     void Update()
     {
         GameObject gameOverPanel = GameObject.Find("GameOver_Panel");
+        // Find не видит скрытую панель: тогда игра не окончена
+        IsGameOver = gameOverPanel != null && gameOverPanel.activeSelf;
         
         if (gameOverPanel != null)
         {
-            IsGameOver = gameOverPanel.activeSelf;
-            
             if (IsGameOver)
             {
                 FirstPersonLook lookScript = FindObjectOfType<FirstPersonLook>();
@@ -24,11 +24,6 @@ public class GameOverDetector : MonoBehaviour
                 Cursor.lockState = CursorLockMode.None;
                 Cursor.visible = true;
             }
-        }
-        else
-        {
-            // Find не видит скрытую панель
-            IsGameOver = false;
         }
     }
 }
