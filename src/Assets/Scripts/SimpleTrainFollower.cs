@@ -96,7 +96,7 @@ public class SimpleTrainFollower : MonoBehaviour
         // Проверяем 101 точку на треке
         for (int i = 0; i <= 100; i++)
         {
-            float testT = (float)i / 100f;
+            float testT = i / 100f;
             Vector3 testPos = track.EvaluatePosition(testT);
             float dist = Vector3.Distance(targetToFollow.position, testPos);
 
