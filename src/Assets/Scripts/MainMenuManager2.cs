@@ -95,13 +95,13 @@ public class MainMenuManager2 : MonoBehaviour
     {
         if (instructionsText != null && controlInstructions.Length > 0)
         {
-            string title = "";
+            string fullText = "";
             foreach (string line in controlInstructions)
             {
-                title += line + "\n";
+                fullText += line + "\n";
             }
 
-            instructionsText.text = title;
+            instructionsText.text = fullText;
         }
     }
 
